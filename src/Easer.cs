@@ -31,7 +31,7 @@ public class Easer : MonoBehaviour {
 		return StartCoroutine(DoSpringScale(gameObject, amount));
 	}
 
-    public Coroutine Scale(Easings.Functions function, Transform transform, Vector2 startScale, Vector2 endScale, float easeTime, System.Action callback)
+    public Coroutine Scale(Easings.Functions function, Transform transform, Vector2 startScale, Vector2 endScale, float easeTime, System.Action callback = null)
     {
         return StartCoroutine(DoScale(function, transform, startScale, endScale, easeTime, callback));
     }

@@ -252,7 +252,7 @@ public class EndLevelController : MonoBehaviour
     {
         // The ad is requested before the popup slides out; the scene change waits for the slide to
         // finish.
-        AdmobAdManager.instance.ShowAd();
+        AdManager.instance.ShowFS();
         if(isPackCompleted)
         {
             Easer.Instance.Ease(Easings.Functions.BackEaseInOut, popupGroup.transform, new Vector2(0f, 0f), new Vector2(0f, 600f), .75f,

@@ -122,7 +122,7 @@ public class PlayController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        AdmobAdManager.instance.RequestInterstitial();
+        AdManager.instance.LoadFS();
         isAdClosedNowShowPopup = false;
         int lastLevelUnlocked = NewGameDataManager.GetLastLevel();
         // Clamped so the level played is never past the last level unlocked, whatever
@@ -608,7 +608,7 @@ public class PlayController : MonoBehaviour
         {
             endLevelController.Show();
         }
-        else if(solveResult == NewGameDataManager.SolveResults.NEXTPACK)
+        else if(solveResult == NewGameDataManager.SolveResults.ENDPACK)
         {
             endLevelController.ShowPackCompleted();
         }
