@@ -36,7 +36,7 @@ static class Scenes
             case "LanguageSelection":
                 LanguageMenuController languages = Make<LanguageMenuController>();
                 Fill(languages);
-                Tap(languages.backButton.AddComponent<Button>(), languages, "Back");
+                Tap(languages.backButton, languages, "Back");
                 break;
             case "MainMenu":
                 MainMenuCake cake = Make<MainMenuCake>();
@@ -97,6 +97,10 @@ static class Scenes
             Bit(bits.transform, "bit" + i);
         }
         end.excitingBitsPrefab = Prefab(bits);
+        Fill(end);
+        Tap(end.nextGroup, end, "Next");
+        Tap(end.rateGroup, end, "Rate");
+        Tap(end.giftGroup, end, "HideGiftButton");
 
         EndPackController endPack = Make<EndPackController>();
         Make<Image>(Group(endPack, "endPackGroup", "popupGroup"), "image").gameObject.AddComponent<LocalizedImage>().key = "packcomplete";
@@ -149,6 +153,10 @@ static class Scenes
         Group(gifts, "menuGroup", "popup");
         Fill(gifts);
         Make<TextMeshProUGUI>(gifts.tradeButton.transform, "label");
+        Tap(gifts.openButton, gifts, "OpenGift");
+        Tap(gifts.tradeButton, gifts, "Trade");
+        Tap(gifts.nextButton, gifts, "Next");
+        Tap(gifts.decorationsButton, gifts, "GoToDecorationsMenu");
     }
 
     /// <summary>The gift count button; returns its bouncing group.</summary>
@@ -190,6 +198,11 @@ static class Scenes
     static void Label(Transform parent, string key)
     {
         Make<Text>(parent, "label").gameObject.AddComponent<LocalizedText>().key = key;
+    }
+
+    static void Tap(GameObject tapped, MonoBehaviour target, string method)
+    {
+        Tap(tapped.AddComponent<Button>(), target, method);
     }
 
     static void Tap(Button button, MonoBehaviour target, string method)
