@@ -19,7 +19,7 @@ public static class Run
     {
         string root = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(root, "stubs", "Player"))) root = Path.GetDirectoryName(root);
-        string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+        string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
         ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(root, "stubs", "Player", "bin", config, "net10.0", "Player.dll"))
         {
             RedirectStandardInput = true,
