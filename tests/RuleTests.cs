@@ -26,9 +26,9 @@ public class RuleTests
         typeof(GameDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     [Fact]
-    public void OldSaveIsConvertedOnce()
+    public void OldSaveIsConvertedOnceOnStart()
     {
-        Game.Fresh();
+        string folder = Game.Fresh();
         ForgetOldManager();
         GameDataManager old = GameDataManager.Instance;
         old.SolveLevel(1, 5);
@@ -39,14 +39,14 @@ public class RuleTests
         ForgetOldManager();
         Assert.False(PlayerPrefs.HasKey("dataVersion"));
 
-        NewGameDataManager.Setup();
-        Assert.Equal((2, 5, 70), (GetLevelNumber(), GetChefPoints(), GetStars()));
-        Assert.True(HasRemovedAds());
-        Assert.Equal(new[] { "TAR" }, GetFoundExtraWords(1));
-        AddStars(5);
-        NewGameDataManager.Setup();
-        Assert.Equal(75, GetStars());
-        ForgetOldManager();
+        string output = Run.Player("show", folder);
+        Assert.Contains("converting from version 1", output);
+        Assert.Contains("gemText: 70", output);
+        Assert.Contains("[\"TAR\"]", File.ReadAllText(Path.Combine(folder, "ExtraWordsLevel1.gd")));
+        Assert.Equal("{\"levelNumber\":2,\"stars\":70,\"chefPoints\":5}", File.ReadAllText(Path.Combine(folder, "PlayerData.gd")));
+        string again = Run.Player("quit", folder);
+        Assert.DoesNotContain("converting from version 1", again);
+        Assert.DoesNotContain("[ads] banner", again);
     }
 
     [Fact]
