@@ -31,14 +31,18 @@ namespace DG.Tweening
         /// <summary>Back to the start pose.</summary>
         internal abstract void Restart();
 
+        /// <summary>On the first start: read the start values, then OnStart.</summary>
+        internal void StartOnce()
+        {
+            if (started) return;
+            started = true;
+            Begin();
+            onStart?.Invoke();
+        }
+
         internal void Advance(float dt)
         {
-            if (!started)
-            {
-                started = true;
-                Begin();
-                onStart?.Invoke();
-            }
+            StartOnce();
             position += dt;
             while (position >= duration)
             {
@@ -141,12 +145,7 @@ namespace DG.Tweening
                     continue;
                 }
                 Tween t = e.tween;
-                if (!t.started)
-                {
-                    t.started = true;
-                    t.Begin();
-                    t.onStart?.Invoke();
-                }
+                t.StartOnce();
                 if (pos - e.at < t.duration)
                 {
                     t.Goto(pos - e.at);
