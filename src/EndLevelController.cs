@@ -133,8 +133,7 @@ public class EndLevelController : MonoBehaviour
             LootBoxController.Add(1);
             Analytics.CustomEvent("leveledUp");
         }
-        // Show runs after SolveLevel has moved both numbers on, so a first win of level 45 reads 46.
-        else if(NewGameDataManager.CurrentLevelNumber == 46 && NewGameDataManager.GetLevelNumber() == 46 && PlayerPrefs.GetInt("hasRated", 0) == 0)
+        else if(NewGameDataManager.CurrentLevelNumber == 45 && NewGameDataManager.GetLevelNumber() == 45 && PlayerPrefs.GetInt("hasRated", 0) == 0)
         {
             rateGroup.SetActive(true);
             nextGroup.SetActive(false);

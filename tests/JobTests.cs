@@ -146,10 +146,10 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_RatePromptOnceAfterLevel45()
+    public void Job08_RatePromptOnceOnReachingLevel45()
     {
-        string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":45,\"playerChefPoints\":100}");
-        string output = Run.Player("press Play;press SelectPack 4;press SelectLevel 20;swipe RATES;swipe EAST;swipe EATS;swipe ARE;wait 2;"
+        string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":44,\"playerChefPoints\":100}");
+        string output = Run.Player("press Play;press SelectPack 4;press SelectLevel 19;swipe PLATE;swipe LATE;swipe PLEA;swipe TAPE;wait 2;"
             + "press EndLevelController.Rate;show", folder);
         Assert.Contains("OpenURL: https://play.google.com/", output);
         Assert.Contains("GemShopController/gemText: 60", output);

@@ -45,6 +45,10 @@ static class Scenes
                 {
                     bit.SetActive(false);
                 }
+                cake.titleAnimation = Child(cake.transform, "titleAnimation", false);
+                cake.loopingStarParticlesTop = Child(cake.transform, "loopingStarParticlesTop", false);
+                cake.loopingStarParticlesBottom = Child(cake.transform, "loopingStarParticlesBottom", false);
+                cake.transform.localPosition = new Vector3(0, 600, 0);
                 Group(Make<SettingsController>(), "settingsGroup", "popup");
                 Shop();
                 Gifts();
