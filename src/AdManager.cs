@@ -162,17 +162,17 @@ public class AdManager : MonoBehaviour {
 		// the last shown ad.
 		if (isFirstFSAd) {
 			if (GetSecondsSinceLastFS () > 90) {
-				ShowFS ();
+				bool shown = ShowFS ();
 				// The next interstitial is requested 1.5 seconds after a show.
 				Invoke ("LoadFS", 1.5f);
-				return true;
+				return shown;
 			}
 			return false;
 		} else {
 			if (GetSecondsSinceLastFS() > 60) {
-				ShowFS ();
+				bool shown = ShowFS ();
 				Invoke ("LoadFS", 1.5f);
-				return true;
+				return shown;
 			}
 			return false;
 		}			
@@ -183,14 +183,14 @@ public class AdManager : MonoBehaviour {
 		return hasFS;
 	}
 
-	public void ShowFS() {
+	public bool ShowFS() {
 		if (NewGameDataManager.HasRemovedAds ()) {
 			print ("Skipping show fs ad - bought ad removal IAP");
-			return;
+			return false;
 		}
 
 		if (NewGameDataManager.CurrentLevelNumber < 15) {
-			return;
+			return false;
 		}
 		
 		//check if this is the first ad
@@ -199,19 +199,20 @@ public class AdManager : MonoBehaviour {
 			// is still skipped.
 			if (89 - (DateTime.Now - lastFSAdTime).TotalSeconds >= 0) {
 					print ("Skipping first ad, hasn't played more than 90 seconds yet");
-					return;
+					return false;
 			}
 			isFirstFSAd = false;
 		} else { //check for 1 minute intervals starting from the first ad
 			if (59 - (DateTime.Now - lastFSAdTime).TotalSeconds >= 0) {
 					print ("Skipping ad, hasn't been more than 1 minute since last ad");
-					return;
+					return false;
 			}
 		}
 
 		print ("show fs");
 		MoPub.showInterstitialAd(androidFsId);
 		lastFSAdTime = DateTime.Now;
+		return true;
 	}
 
 	public double GetSecondsSinceLastFS() {

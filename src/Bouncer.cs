@@ -28,14 +28,13 @@ public class Bouncer : MonoBehaviour {
         sequence.Insert(1+delay, transform.DOScaleY(0.7f,0.1f).OnComplete(() => {
         	transform.DOScaleY(1.05f, 0.2f); }));
         sequence.Insert(1.4f+delay, transform.DOScaleY(0.9f,0.08f).SetEase(Ease.OutQuad).OnComplete(() => {
-        	// Each OnComplete call replaces the previous callback, so only the last chained tween
-        	// runs.
-        	transform.DOScaleY(1f, 0.08f).SetEase(Ease.InQuad); }).OnComplete(() => {
-        	transform.DOScaleY(1.1f, 0.08f).SetEase(Ease.InQuad); }).OnComplete(() => {
-        	transform.DOScaleY(1f, 0.08f).SetEase(Ease.InQuad); }));
+        	// Each step starts when the one before it completes.
+        	transform.DOScaleY(1f, 0.08f).SetEase(Ease.InQuad).OnComplete(() => {
+        	transform.DOScaleY(1.1f, 0.08f).SetEase(Ease.InQuad).OnComplete(() => {
+        	transform.DOScaleY(1f, 0.08f).SetEase(Ease.InQuad); }); }); }));
         sequence.Insert(1 + delay, transform.DOScaleX(1.05f,0.1f).SetEase(Ease.OutQuad).OnComplete(() => {
-        	transform.DOScaleX(0.9f, 0.2f); }).OnComplete(() => {
-        	transform.DOScaleX(1f, 0.1f); }));
+        	transform.DOScaleX(0.9f, 0.2f).OnComplete(() => {
+        	transform.DOScaleX(1f, 0.1f); }); }));
         sequence.Insert(1.56f+delay, transform.DOScaleX(0.95f,0.08f).SetEase(Ease.OutQuad).OnComplete(() => {
         	transform.DOScaleX(1f, 0.08f).SetEase(Ease.InQuad); }));
         // -1 loops forever; the sequence is never killed here, so it lasts as long as DOTween

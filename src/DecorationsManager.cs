@@ -70,6 +70,8 @@ public class DecorationsManager
     //default items that are never picked as random rewards
     private static List<string> defaultItemIds = new List<string> { DEFAULTLINE, "red", "cc_vanillacake", DEFAULTBACKGROUND };
     private static Dictionary<string, bool> decorationsUnlockDict = new Dictionary<string, bool>();
+    // Set when the unlock file exists but cannot be read, so Save leaves its unlocks in place.
+    private static bool unlockFileUnreadable = false;
 
     public static void SetCake(string id)
     {
@@ -377,8 +379,10 @@ public class DecorationsManager
         PlayerPrefs.Save();
 
         // The whole dictionary is rewritten on every Save, including any unknown ids loaded from
-        // the file.
-        saveDecorationsHelper("/decorationsUnlock.dat");
+        // the file, unless that file could not be read.
+        if (!unlockFileUnreadable) {
+            saveDecorationsHelper("/decorationsUnlock.dat");
+        }
     }
 
     public static void Load()
@@ -388,6 +392,7 @@ public class DecorationsManager
         selectedBackground = PlayerPrefs.GetString("selectedBackground", DEFAULTBACKGROUND);
         selectedLine = PlayerPrefs.GetString("selectedLine", DEFAULTLINE);
 
+        unlockFileUnreadable = false;
         decorationsUnlockDict = loadDecorationsHelper("/decorationsUnlock.dat");
     }
 
@@ -409,6 +414,7 @@ public class DecorationsManager
                 }
                 return dict;
             } catch {
+                unlockFileUnreadable = true;
                 return new Dictionary<string, bool>();
             }
         } else {

@@ -22,10 +22,10 @@ public class ExcitingBurstMoveAnimation : MonoBehaviour
         if(isImage)
         {
             im = GetComponent<Image>();
-            // Resets the material alpha that an earlier fade may have left at zero.
+            // Starts from an opaque material.
             im.material.color = Color.white;
         }
-        transform.localRotation.eulerAngles.Set(0, 0, 0);
+        transform.localRotation = Quaternion.identity;
         transform.DOLocalMove(target, duration).SetEase(type).OnComplete(() =>
         {
             transform.DOScale(Vector3.zero, .30f);
@@ -36,7 +36,7 @@ public class ExcitingBurstMoveAnimation : MonoBehaviour
         }
         if(fades && isImage)
         {
-            im.material.DOFade(0f, duration);
+            im.DOFade(0f, duration);
         }
         if(fades && !isImage)
         {

@@ -277,7 +277,7 @@ public class GameDataManager
         new Pack("Strawberry Cake", 20, 7,false, false ),
         new Pack("Fruitcake", 20, 7,false, false ),
         new Pack("Boston Cream Pie", 20, 7,false, false ),
-        new Pack("Strawberry Cake", 20, 7, false, false ),
+        new Pack("Marble Cake", 20, 7, false, false ),
         new Pack("Tiramisu", 20, 7,false, false )
     };
 
@@ -405,7 +405,7 @@ public class GameDataManager
         {
             int[] lvls = GetLevelNumbersForPack(this.CurrentPackNumber);
 
-            this.SetGrid(null, -1);
+            this.SetGrid(null, levelNum);
             this.ChefPoints += points;
         }
         if (levelNum == LastLevel)
@@ -447,7 +447,7 @@ public class GameDataManager
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(Application.persistentDataPath + "/GameData.gd", FileMode.Open);
+                using FileStream file = File.Open(Application.persistentDataPath + "/GameData.gd", FileMode.Open);
                 Instance = (GameDataManager)bf.Deserialize(file);
                 file.Close();
             }

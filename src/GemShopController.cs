@@ -136,6 +136,7 @@ public class GemShopController : MonoBehaviour
     {
         int minutes = adWaitTime - 1 - (int)((DateTime.Now - lastAdTime).TotalMinutes);
         int seconds = 60 - (DateTime.Now - lastAdTime).Seconds;
+        if (seconds == 60) { minutes++; seconds = 0; }
         string secondString;
         if (seconds < 10)
         {

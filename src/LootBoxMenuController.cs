@@ -181,6 +181,13 @@ public class LootBoxMenuController : MonoBehaviour
         dailyText.SetActive(false);
         titleText.text = LocalizationManager.instance.GetLocalizedValue("my_gifts_text");
 
+        if (gift != null)
+        {
+            // Only one gift instance is kept under the popup.
+            giftSequence.Kill();
+            Destroy(gift);
+        }
+
         if (LootBoxController.GetNumberLootBoxes() == 0)
         {
             noGiftsGroup.SetActive(true);
@@ -190,12 +197,6 @@ public class LootBoxMenuController : MonoBehaviour
         {
             noGiftsGroup.SetActive(false);
             openButton.SetActive(true);
-
-            if (gift != null)
-            {
-                // Only one gift instance is kept under the popup.
-                Destroy(gift);
-            }
 
             gift = (GameObject)Instantiate(giftPrefab, new Vector2(0f, 0f), new Quaternion(0f, 0f, 0f, 0f), popup.transform);
             // Instantiate's position is in world space, so the local position is reset to centre
@@ -221,18 +222,15 @@ public class LootBoxMenuController : MonoBehaviour
             }));
             // 1.85 s = 1 + 0.25 + 0.35 + 0.25, the moment the gift lands.
             mySequence.Insert(1.85f, gift.transform.DOScaleY(.9f, .08f).SetEase(Ease.OutQuad).OnComplete(() => {
+                gift.transform.DOScaleY(1f, .08f).SetEase(Ease.InQuad).OnComplete(() => {
+                gift.transform.DOScaleY(1.1f, .08f).SetEase(Ease.InQuad).OnComplete(() => {
                 gift.transform.DOScaleY(1f, .08f).SetEase(Ease.InQuad);
-            }).OnComplete(() => {
-                gift.transform.DOScaleY(1.1f, .08f).SetEase(Ease.InQuad);
-            }).OnComplete(() => {
-                gift.transform.DOScaleY(1f, .08f).SetEase(Ease.InQuad);
-            }));
+            }); }); }));
 
             mySequence.Insert(1f, gift.transform.DOScaleX(1.05f, .25f).SetEase(Ease.OutQuad).OnComplete(() => {
-                gift.transform.DOScaleX(.9f, .4f);
-            }).OnComplete(() => {
+                gift.transform.DOScaleX(.9f, .4f).OnComplete(() => {
                 gift.transform.DOScaleX(1f, .3f);
-            }));
+            }); }));
             // 2.01 s = 1.85 + 0.08 + 0.08, the start of the small upward bounce.
             mySequence.Insert(2.01f, gift.transform.DOScaleX(.95f, .08f).SetEase(Ease.OutQuad).OnComplete(() => {
                 gift.transform.DOScaleX(1f, .08f).SetEase(Ease.InQuad);

@@ -221,7 +221,7 @@ public static class NewGameDataManager
                 new Chef("Amazing Baker", 8250),
                 new Chef("Worldclass Baker", 8750),
                 new Chef("Magic Baker", 9250),
-                new Chef("superhuman_baker", 10000),
+                new Chef(LocalizationManager.instance.GetLocalizedValue("superhuman_baker"), 10000),
             };
         }
         else

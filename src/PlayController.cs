@@ -319,7 +319,7 @@ public class PlayController : MonoBehaviour
         
         infoPopup.gameObject.SetActive(false);
 
-        ShowPlayedWord(word);
+        UpdatePlayedWord(word);
         // Result codes: -1 not a word, 0 already found, 1 new extra word, 2 extra word found
         // before; any other value is a new solution word.
         int wordResult = board.CheckWord(word);

@@ -66,8 +66,10 @@ public class SessionManager : MonoBehaviour
         else
         {
             Destroy(this);
+            return;
         }
 
+        Load();
         if (data.sessionStopTime == DateTime.MinValue || data.sessionStartTime == DateTime.MinValue)
         {
             data.sessionStartTime = DateTime.Now;
@@ -83,7 +85,7 @@ public class SessionManager : MonoBehaviour
         {
             Load();
 
-            if (((DateTime.Now - data.sessionStopTime).TotalMinutes) >= 30)
+            if (data.sessionStopTime != DateTime.MinValue && ((DateTime.Now - data.sessionStopTime).TotalMinutes) >= 30)
             {
                 SendEvent();
                 Reset();

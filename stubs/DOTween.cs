@@ -60,6 +60,8 @@ namespace DG.Tweening
             Goto(position);
         }
 
+        public void Kill() => killed = true;
+
         /// <summary>Moves the tween back to its start pose and pauses it.</summary>
         public void Rewind()
         {
@@ -309,6 +311,13 @@ namespace DG.Tweening
             });
 
         private static float Shortest(float angle) => ((angle + 180) % 360 + 360) % 360 - 180;
+
+        public static Tweener DOFade(this UnityEngine.UI.Image target, float endValue, float duration) =>
+            new Tweener(target, duration, () =>
+            {
+                float from = target.color.a;
+                return f => { Color c = target.color; c.a = Lerp(from, endValue, f); target.color = c; };
+            });
 
         public static Tweener DOFade(this Material target, float endValue, float duration) =>
             new Tweener(target, duration, () =>

@@ -204,7 +204,7 @@ public class JobTests
         Assert.Contains("[store] InitiatePurchase SmallPack: declined (unpaid)", output);
         Assert.Contains("[store] InitiatePurchase RemoveAds: declined (unpaid)", output);
         Ordered(output, "gemText: 50", "gemText: 60", "refused: the button for GemShopController.WatchAd", "gemText: 60");
-        Assert.Matches(@"adText: 29:\d\d", output);
+        Assert.Matches(@"adText: (30:00|29:[0-5]\d)\n", output);
         Assert.Equal(1, Count(output, "[ads] Show rewardedVideo"));
         Assert.DoesNotContain("removedAds", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.json")));
     }

@@ -47,13 +47,18 @@ public class MotionTests
     public void BurstMovesToItsTargetThenDestroysItself()
     {
         GameObject bit = new GameObject("bit");
-        bit.AddComponent<Image>();
+        Image image = bit.AddComponent<Image>();
+        // Images with no material of their own share the default one.
+        Image other = new GameObject("other").AddComponent<Image>();
+        image.material = other.material;
         ExcitingBurstMoveAnimation burst = bit.AddComponent<ExcitingBurstMoveAnimation>();
         burst.target = new Vector3(50, -20, 0);
         burst.duration = 0.5f;
         burst.type = Ease.OutQuad;
+        burst.fades = true;
         EngineLoop.Run(0.6f);
         Assert.Equal((50f, -20f), (bit.transform.localPosition.x, bit.transform.localPosition.y));
+        Assert.Equal((0f, 1f), (image.color.a, other.material.color.a));
         Assert.True(bit != null);
         EngineLoop.Run(0.3f);
         Assert.True(bit == null);

@@ -31,7 +31,9 @@ public class RuleTests
         string folder = Game.Fresh();
         ForgetOldManager();
         GameDataManager old = GameDataManager.Instance;
+        old.SetGrid(new string[,] { { "A" } }, 1);
         old.SolveLevel(1, 5);
+        Assert.Null(old.GetGrid(1));
         old.AddGems(20);
         old.RemovedAds = true;
         old.SaveExtraWords(1, new List<string> { "TAR", "EAT" });
@@ -60,13 +62,23 @@ public class RuleTests
             EngineLoop.Broadcast("OnApplicationFocus", false);
             EngineLoop.Broadcast("OnApplicationFocus", true);
         }));
-        using (BinaryWriter saved = new BinaryWriter(File.Create(Path.Combine(folder, "sessionData.gd"))))
-        {
-            saved.Write(0); saved.Write(0); saved.Write(0); saved.Write(1);
-            saved.Write(DateTime.Now.AddMinutes(-40).ToBinary());
-            saved.Write(DateTime.Now.AddMinutes(-31).ToBinary());
-        }
+        SaveSession(folder);
         Assert.Contains("[analytics] SessionEnd", Err(() => EngineLoop.Broadcast("OnApplicationFocus", true)));
+
+        // A start keeps the saved session; a first start's first focus ends none.
+        string away = Run.NewFolder();
+        SaveSession(away);
+        Assert.Contains("SessionEnd Time(mins)=9 ", Run.Player("focus on", away));
+        Assert.DoesNotContain("SessionEnd", Run.Player("focus on"));
+    }
+
+    static void SaveSession(string folder)
+    {
+        DateTime now = DateTime.Now;
+        using BinaryWriter saved = new BinaryWriter(File.Create(Path.Combine(folder, "sessionData.gd")));
+        saved.Write(0); saved.Write(0); saved.Write(0); saved.Write(1);
+        saved.Write(now.AddMinutes(-40).ToBinary());
+        saved.Write(now.AddMinutes(-31).ToBinary());
     }
 
     [Fact]
@@ -214,6 +226,11 @@ public class RuleTests
         Deco.AddDecoration(Deco.DecorationType.CAKE, ids[3], "default", 0, true);
         Deco.AddDecoration(Deco.DecorationType.CAKE, ids[0], "locked", 10);
         Assert.Equal((true, true, false), (Registered(ids[2]).unlocked, Registered(ids[3]).unlocked, Registered(ids[0]).unlocked));
+        string unlocks = Path.Combine(folder, "decorationsUnlock.dat");
+        using (File.Open(unlocks, FileMode.Open, FileAccess.Read, FileShare.None)) Deco.Load();
+        Deco.UnlockItem(ids[0]);
+        Assert.Contains(ids[2] + "=True", File.ReadAllText(unlocks));
+        Deco.Load();
 
         if (Deco.GetDecorationItem("cc_strawberrycake") == null)
         {
