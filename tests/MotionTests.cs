@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 18: the decorative motion, driven by the engine stand-in's frame loop.</summary>
+/// <summary>The decorative motion, driven by the engine stand-in's frame loop.</summary>
 public class MotionTests
 {
     [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 using static NewGameDataManager;
 using Deco = DecorationsManager;
 
-/// <summary>Jobs 15 and 16, then the rules the jobs rest on, calling the game's classes in-process.</summary>
+/// <summary>The old save's conversion and the session tracking, then the rules the game rests on, calling the game's classes in-process.</summary>
 public class RuleTests
 {
     static string Err(Action action)

@@ -3,8 +3,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>One test per job of the game, driving the built player as a user would.</summary>
-public class JobTests
+/// <summary>The game played through the built player, as a user would.</summary>
+public class PlayerTests
 {
     const string Level1 = "press SelectEnglish;press Play;press SelectPack;press SelectLevel;";
 
@@ -34,7 +34,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job01_FirstStartAsksLanguageThenBackShows()
+    public void FirstStartAsksLanguageThenBackShows()
     {
         string folder = Run.NewFolder();
         string first = Run.Player("buttons;press SelectGerman;press Play;show", folder);
@@ -48,7 +48,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_MainMenuDailyGiftOnceAndPlay()
+    public void MainMenuDailyGiftOnceAndPlay()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"lastPlayDate\":\"" + DateTime.Now.AddDays(-1).ToBinary() + "\"}");
         string first = Run.Player("show;press Play", folder);
@@ -62,7 +62,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_Settings()
+    public void Settings()
     {
         string output = Run.Player("press SelectEnglish;press SettingsController.Show;show;press SettingsController.Mute;show;"
             + "press PrivacyPolicy;press Support;press SettingsController.Mute;show;press SettingsController.RestorePurchases;press ChangeLanguage");
@@ -76,7 +76,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_PackSelect()
+    public void PackSelect()
     {
         string output = Run.Player("press SelectEnglish;press Play;show;press SelectPack 2;press PackSelectController.Back");
         Assert.Equal(30, Count(output, "numberLettersText: "));
@@ -87,7 +87,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_LevelSelect()
+    public void LevelSelect()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":3}", "ExtraWordsLevel1.gd", "{\"foundWords\":[\"TAR\",\"AT\"]}");
         string output = Run.Player("press Play;press SelectPack;show;press SelectLevel 4;press LevelSelectController.Back;"
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_PlayLevel()
+    public void PlayLevel()
     {
         string folder = Run.NewFolder();
         string first = Run.Player(Level1 + "show;swipe TRA;swipe ART;show;swipe ART;swipe TAR;show;swipe TAR;show;press ShowExtraWords;show", folder);
@@ -119,7 +119,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_HintShuffleAndShopWhenShort()
+    public void HintShuffleAndShopWhenShort()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\"}", "PlayerData.gd", "{\"levelNumber\":1,\"stars\":15,\"chefPoints\":0}");
         string output = Run.Player("press Play;press SelectPack;press SelectLevel;buttons;press GiveHint;show;"
@@ -130,7 +130,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_EndOfPackWithRankUp()
+    public void EndOfPackWithRankUp()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":5,\"playerChefPoints\":8}");
         string output = Run.Player("press Play;press SelectPack;press SelectLevel 5;swipe CAT;swipe ACT;wait 2;show;"
@@ -146,7 +146,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_RatePromptOnceOnReachingLevel45()
+    public void RatePromptOnceOnReachingLevel45()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":44,\"playerChefPoints\":100}");
         string output = Run.Player("press Play;press SelectPack 4;press SelectLevel 19;swipe PLATE;swipe LATE;swipe PLEA;swipe TAPE;wait 2;"
@@ -157,7 +157,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_GameMenuTutorialAndItemPanel()
+    public void GameMenuTutorialAndItemPanel()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"playerLevel\":4}");
         string output = Run.Player("press Play;press SelectPack;press SelectLevel;show;press TutorialController.Hide;"
@@ -169,7 +169,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_DecorationsMenu()
+    public void DecorationsMenu()
     {
         string output = Run.Player(Level1 + "press DecorationsMenuController.Show;show;press ShowCakes;press Select 2;show;press Select 3;show;"
             + "press ShowBackgrounds;buttons;press Select 2;buttons");
@@ -180,7 +180,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_Gifts()
+    public void Gifts()
     {
         // Every item a random gift may pick is already unlocked but the strawberry cake, the first gift.
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\",\"lootBoxes\":1}", "decorationsUnlock.dat", "cc_greencloth=True");
@@ -197,7 +197,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_GemShop()
+    public void GemShop()
     {
         string folder = Saved("PlayerPrefs.json", "{\"lang\":\"en\"}");
         string output = Run.Player("press ShowStore;press BuySmall;press RemoveAds;show;press WatchAd;show;press WatchAd;show", folder);
@@ -210,7 +210,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_BannerFromSecondSessionUnlessRemoved()
+    public void BannerFromSecondSessionUnlessRemoved()
     {
         string folder = Run.NewFolder();
         Assert.DoesNotContain("[ads] banner", Run.Player("press SelectEnglish", folder));
@@ -221,7 +221,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_ProgressSurvivesRestart()
+    public void ProgressSurvivesRestart()
     {
         string folder = Run.NewFolder();
         Run.Player(Level1 + "press GiveHint;swipe TAR;swipe ART;swipe RAT;wait 2;press EndLevelController.Next;wait 1;"
@@ -236,7 +236,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_LocalizedLabelsImagesAndFades()
+    public void LocalizedLabelsImagesAndFades()
     {
         string output = Run.Player("press SelectGerman;show;press Play;press SelectPack;press SelectLevel;press EndPackController.Show;show;"
             + "press EndPackController.Next;show;wait 0.5");
