@@ -106,10 +106,10 @@ public class DecorationsManager
     }
 
       public static DecorationItem GetSecondUnlock() {
-        DecorationItem secordUnlockedItem = DecorationsManager.Find(id: "cc_greencloth");
+        DecorationItem secondUnlockedItem = DecorationsManager.Find(id: "cc_greencloth");
         // Same rule as the first unlock: the fixed item first, random afterwards.
-        if (secordUnlockedItem != null && !secordUnlockedItem.unlocked) {
-            return secordUnlockedItem;
+        if (secondUnlockedItem != null && !secondUnlockedItem.unlocked) {
+            return secondUnlockedItem;
         }
         return GetRandomDecoration();
     }

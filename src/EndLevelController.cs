@@ -163,14 +163,14 @@ public class EndLevelController : MonoBehaviour
         int currChefPoints = startChefPoints;
         // Seconds per point so the whole count-up takes about chefAnimateTime; e.g. 17 points
         // gives 0.05 s each.
-        float numTime = chefAnimateTime / (NewGameDataManager.GetChefPoints() - startChefPoints);
+        float secondsPerPoint = chefAnimateTime / (NewGameDataManager.GetChefPoints() - startChefPoints);
         float pitchShiftTicker = 0.0f;
         bool chimePlayed = false;
         // Advances at most one point per frame, so at high frame-time a big gain takes longer than
         // chefAnimateTime.
         while(currChefPoints < NewGameDataManager.GetChefPoints())
         {
-            if(Time.time - startTime > numTime)
+            if(Time.time - startTime > secondsPerPoint)
             {
                 // Each tick raises the pitch by 0.08, so 10 points end at pitch 1.8.
                 pitchShiftTicker += 0.08f;

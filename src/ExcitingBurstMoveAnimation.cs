@@ -14,16 +14,16 @@ public class ExcitingBurstMoveAnimation : MonoBehaviour
     public bool rotates;
     public bool fades;
     public bool isImage = true;
-    private Image im;
+    private Image image;
 
     // Start is called before the first frame update
     void Start()
     {
         if(isImage)
         {
-            im = GetComponent<Image>();
+            image = GetComponent<Image>();
             // Starts from an opaque material.
-            im.material.color = Color.white;
+            image.material.color = Color.white;
         }
         transform.localRotation = Quaternion.identity;
         transform.DOLocalMove(target, duration).SetEase(type).OnComplete(() =>
@@ -36,7 +36,7 @@ public class ExcitingBurstMoveAnimation : MonoBehaviour
         }
         if(fades && isImage)
         {
-            im.DOFade(0f, duration);
+            image.DOFade(0f, duration);
         }
         if(fades && !isImage)
         {

@@ -27,16 +27,16 @@ public class LevelSelectController : MonoBehaviour
         RectTransform targetTransform = null;
         for (int index = 0; index < levelNumbers.Length; index++)
         {
-            LevelButton levelButtons = Instantiate(levelButtonPrefab, scrollContent).GetComponent<LevelButton>();
+            LevelButton levelButton = Instantiate(levelButtonPrefab, scrollContent).GetComponent<LevelButton>();
             // A level is unlocked up to and including the furthest reached; the third flag holds
             // only for levels strictly before it, e.g. with 7 reached, levels 1-6 get true and 7
             // gets false.
-            levelButtons.Setup(levelNumbers[index], levelNumbers[index] <= totalUnlocked, levelNumbers[index] <= (totalUnlocked - 1));
+            levelButton.Setup(levelNumbers[index], levelNumbers[index] <= totalUnlocked, levelNumbers[index] <= (totalUnlocked - 1));
             // If the furthest level belongs to another pack, no button matches and the scroll
             // position is left alone.
             if (levelNumbers[index] == totalUnlocked)
             {
-                targetTransform = levelButtons.GetComponent<RectTransform>();
+                targetTransform = levelButton.GetComponent<RectTransform>();
             }
         }
         packName.text = NewGameDataManager.GetCurrentPack().name;

@@ -15,27 +15,27 @@ public class PackSelectController : MonoBehaviour
     void Start()
     {
         NewGameDataManager.Pack[] packs = NewGameDataManager.GetPacks();
-        RectTransform trans = null;
+        RectTransform targetTransform = null;
         for (int i = 1; i <= packs.Length; i++)
         {
-            NewGameDataManager.Pack p = NewGameDataManager.GetPack(i);
+            NewGameDataManager.Pack pack = NewGameDataManager.GetPack(i);
             GameObject obj = Instantiate(packButtonPrefab, scrollContent);
             PackButton button = obj.GetComponent<PackButton>();
             bool unlocked = NewGameDataManager.IsPackUnlocked(i);
-            button.Setup(p.name, i, p.numberLetters, unlocked, NewGameDataManager.IsPackCompleted(i));
+            button.Setup(pack.name, i, pack.numberLetters, unlocked, NewGameDataManager.IsPackCompleted(i));
             // Packs unlock in order, so the last unlocked button seen is the newest one.
             if (unlocked)
             {
-                trans = button.GetComponent<RectTransform>();
+                targetTransform = button.GetComponent<RectTransform>();
             }
         }
         // Forces layout so the content and button rects hold their final sizes before they are
         // measured.
         Canvas.ForceUpdateCanvases();
 
-        if (trans != null)
+        if (targetTransform != null)
         {
-            CenterOnItem(trans);
+            CenterOnItem(targetTransform);
         }
     }
 

@@ -82,9 +82,9 @@ public class PlayController : MonoBehaviour
     private IEnumerator autoplayword()
     {
         List<string> cakeLetterList = new List<string>();
-        foreach(CakeLetter L in cakeLetters.GetCakeLetterList())
+        foreach(CakeLetter cakeLetter in cakeLetters.GetCakeLetterList())
         {
-            cakeLetterList.Add(L.letter);
+            cakeLetterList.Add(cakeLetter.letter);
         }
 
         foreach(string word in level.solution.Keys)
@@ -414,14 +414,14 @@ public class PlayController : MonoBehaviour
         }
     }
 
-    private void ClearLetterHolders()
+    private void ClearPlayedWord()
     {
         playedLettersText.text = string.Empty;
     }
 
     private void ShowPlayedWord(string word)
     {
-        ClearLetterHolders();
+        ClearPlayedWord();
         // Mid grey is the colour while the word is still being built. The result coroutines then
         // recolour it.
         playedLettersText.color = new Color(0.33f, 0.33f, 0.33f);
@@ -434,11 +434,11 @@ public class PlayController : MonoBehaviour
     /// </summary>
     private IEnumerator WaitAndClearSelectedLettersCorrect()
     {
-        SetHolderBackgroundColor(new Color(0.10980392f, 0.6862745f, 0.047058824f));
+        SetPlayedWordColor(new Color(0.10980392f, 0.6862745f, 0.047058824f));
 
         yield return new WaitForSeconds(0.75f);
 
-        ClearLetterHolders();
+        ClearPlayedWord();
     }
 
     private IEnumerator WaitAndClearInfoPopup()
@@ -450,29 +450,29 @@ public class PlayController : MonoBehaviour
 
     private IEnumerator WaitAndClearSelectedLettersExtraWord()
     {
-        SetHolderBackgroundColor(new Color(0.24705882f, 0.53333336f, 0.77254903f));
+        SetPlayedWordColor(new Color(0.24705882f, 0.53333336f, 0.77254903f));
         yield return new WaitForSeconds(0.75f);
 
-        ClearLetterHolders();
+        ClearPlayedWord();
     }
 
     private IEnumerator WaitAndClearSelectedLettersAlreadyPlayed()
     {
-        SetHolderBackgroundColor(new Color(0.9137255f, 0.6745098f, 0.3882353f));
+        SetPlayedWordColor(new Color(0.9137255f, 0.6745098f, 0.3882353f));
         yield return new WaitForSeconds(0.75f);
 
-        ClearLetterHolders();
+        ClearPlayedWord();
     }
 
     private IEnumerator WaitAndClearSelectedLettersWrong()
     {
-        SetHolderBackgroundColor(new Color(0.6862745f, 0.10980392f, 0.047058824f));
+        SetPlayedWordColor(new Color(0.6862745f, 0.10980392f, 0.047058824f));
         yield return new WaitForSeconds(0.75f);
 
-        ClearLetterHolders();
+        ClearPlayedWord();
     }
 
-    private void SetHolderBackgroundColor(Color c)
+    private void SetPlayedWordColor(Color c)
     {
         playedLettersText.color = c;
     }
