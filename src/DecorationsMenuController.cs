@@ -195,7 +195,7 @@ public class DecorationsMenuController : MonoBehaviour {
     public void CreateButton(DecorationsManager.DecorationItem item)
     {
         // The clone becomes a child of scrollContent, whose layout then places it.
-        var go = (GameObject)Instantiate(decorationButtonPrefab.gameObject, scrollContent);
+        var go = Instantiate(decorationButtonPrefab.gameObject, scrollContent);
         var decoButton = go.GetComponent<DecorationButton>();
 
         //reset scale after Instantiate

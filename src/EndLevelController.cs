@@ -196,10 +196,10 @@ public class EndLevelController : MonoBehaviour
                     // Notification pops in, then the hat grows, bursts, squashes and springs back
                     // to normal size.
                     s.Append(levelUpNotif.transform.DOScale(Vector3.one, 1f).SetEase(Ease.OutElastic));
-                    GameObject obj = Instantiate(excitingBitsPrefab, exciteParentLevelUp.transform) as GameObject;
+                    GameObject obj = Instantiate(excitingBitsPrefab, exciteParentLevelUp.transform);
                     obj.transform.localScale = Vector3.one/2;
                     obj.transform.localPosition = Vector3.zero;
-                    Destroy(obj.gameObject, 3f);
+                    Destroy(obj, 3f);
                     s.AppendInterval(0.2f);
                     s.Append(chefHat.transform.DOScale(new Vector3(1.3f, 1.3f, 1.3f), .35f).SetEase(Ease.OutQuad).OnStart(() =>
                     {
@@ -208,10 +208,10 @@ public class EndLevelController : MonoBehaviour
                     s.AppendInterval(0.6f);
                     s.AppendCallback(() =>
                     {
-                        GameObject hatObj = Instantiate(excitingBitsPrefab, exciteParentHat.transform) as GameObject;
+                        GameObject hatObj = Instantiate(excitingBitsPrefab, exciteParentHat.transform);
                         hatObj.transform.localScale = Vector3.one/1.1f;
                         hatObj.transform.localPosition = Vector3.zero;
-                        Destroy(hatObj.gameObject, 3f);
+                        Destroy(hatObj, 3f);
                     });
                     s.Append(chefHat.transform.DOScale(new Vector3(.4f, .4f, .4f), .2f));
                     s.Append(chefHat.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutElastic));

@@ -257,7 +257,7 @@ public class PlayController : MonoBehaviour
             string[] extraWords = board.GetExtraWords();
             for (int i = 0; i < extraWords.Length; i++)
             {
-                GameObject wordObj = Instantiate(extraWordsListText, extraWordsScrollContent) as GameObject;
+                GameObject wordObj = Instantiate(extraWordsListText, extraWordsScrollContent);
                 // Resets the scale after parenting so the row keeps a 1:1 size under the scroll
                 // content.
                 wordObj.transform.localScale = new Vector2(1.0f, 1.0f);
