@@ -290,12 +290,7 @@ public class DecorationsManager
 
     public static DecorationItem GetDecorationItem(string id)
     {
-        DecorationItem item = _getItemHelper(id);
-        if (item != null)
-        {
-            return item;
-        }
-        return null;
+        return _getItemHelper(id);
     }
 
     public static void UnlockItem(string id)
@@ -307,13 +302,8 @@ public class DecorationsManager
             item.unlocked = true;
         }
 
-        // Both branches do the same thing. An id with no registered item is still recorded and
-        // will unlock it if it is added later.
-        if (decorationsUnlockDict.ContainsKey(id)) {
-            decorationsUnlockDict[id] = true;
-        } else {
-            decorationsUnlockDict[id] = true;
-        }
+        // An id with no registered item is still recorded and will unlock it if it is added later.
+        decorationsUnlockDict[id] = true;
 
         DecorationsManager.Save();
     }
@@ -343,12 +333,7 @@ public class DecorationsManager
 
     public static DecorationItem GetDecoration(string id)
     {
-        DecorationItem item = _getItemHelper(id);
-        if (item != null)
-        {
-            return item;
-        }
-        return null;
+        return _getItemHelper(id);
     }
 
     private static DecorationItem _getItemHelper(string id) {

@@ -163,7 +163,6 @@ public class Easer : MonoBehaviour {
 	float SpringScaleHelper(GameObject obj, float xt, float zeta, float omega, float v) {
 		float x = obj.transform.localScale.x;
 		float h = Time.deltaTime;
-		x = obj.transform.localScale.x;
 		float c = 1.0f + 2.0f * h * zeta * omega;
 		float d = omega * omega;
 		float f = h * d;
@@ -173,7 +172,6 @@ public class Easer : MonoBehaviour {
 		float vp = v + f * (xt - x);
 	 	// Only the x scale feeds back into the step, and all three axes are set to the same value.
 	 	obj.transform.localScale = new Vector3(xp * z, xp * z, xp * z);
-		v = vp * z;
-		return v;
+		return vp * z;
 	} 
 }

@@ -319,8 +319,7 @@ public class GameDataManager
         int[] retVal = new int[pack.numberOfLevels];
         for (int i = 0; i < pack.numberOfLevels; i++)
         {
-            int val = i + start + 1;
-            retVal[i] = val;
+            retVal[i] = i + start + 1;
         }
         return retVal;
     }
@@ -399,12 +398,9 @@ public class GameDataManager
     {
         SolveResults results = SolveResults.NEXTLEVEL;
         int levelPack = GetPackForLevel(levelNum);
-        Pack pack = packs[levelPack - 1];
 
         if (levelNum == this.LevelNumber)
         {
-            int[] lvls = GetLevelNumbersForPack(this.CurrentPackNumber);
-
             this.SetGrid(null, levelNum);
             this.ChefPoints += points;
         }
@@ -467,7 +463,6 @@ public class GameDataManager
             Instance._numberSessions = 0;
         }
         Instance.CurrentLevelNumber = Instance.LevelNumber;
-        int[] lvls = Instance.GetLevelNumbersForPack(GameDataManager.packs.Length);
         if (Instance.extraWords == null)
         {
             Instance.extraWords = new Dictionary<int, List<string>>();

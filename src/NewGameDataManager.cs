@@ -377,8 +377,7 @@ public static class NewGameDataManager
         int[] levelNums = new int[pack.numberOfLevels];
         for (int i = 0; i < pack.numberOfLevels; i++)
         {
-            int num = i + start + 1;
-            levelNums[i] = num;
+            levelNums[i] = i + start + 1;
         }
         return levelNums;
     }
@@ -481,10 +480,8 @@ public static class NewGameDataManager
     {
         SolveResults res = SolveResults.NEXTLEVEL;
         int currentPackNum = GetPackForLevel(levelNum);
-        Pack currentPack = packs[currentPackNum - 1];
         if(levelNum == PlayerData.GetLevelNumber())
         {
-            int[] currentLevelNumbers = GetLevelNumbersForPack(CurrentPackNumber);
             CurrentLevelData.SetGrid(-1, null);
 
             PlayerData.AddChefPoints(points);

@@ -397,8 +397,6 @@ public class PlayController : MonoBehaviour
             // when an ad is shown.
             wordsSinceLastAd++;
             wordsFound++;
-
-            int thresholdToShowAds = (level.solution.Count / 5);
         }
     }
 

@@ -151,10 +151,9 @@ public static class PlayerData
 
         // Backwards compatibility
         int lastLevelUnlocked = PlayerPrefs.GetInt("playerLevel", 0);
-        int newLevelUnlocked = lastLevelUnlocked;
-        if(newLevelUnlocked > _playerSaveData.levelNumber)
+        if(lastLevelUnlocked > _playerSaveData.levelNumber)
         {
-            _playerSaveData.levelNumber = newLevelUnlocked;
+            _playerSaveData.levelNumber = lastLevelUnlocked;
         }
 
         int playerStars = PlayerPrefs.GetInt("playerStars", 0);

@@ -100,10 +100,7 @@ public class SessionManager : MonoBehaviour
 
     void SendEvent()
     {
-        float dt = -1;
-
-        TimeSpan ts = data.sessionStopTime - data.sessionStartTime;
-        dt = (float)(ts.TotalMinutes);
+        float dt = (float)(data.sessionStopTime - data.sessionStartTime).TotalMinutes;
 
         Analytics.CustomEvent("SessionEnd",new Dictionary<string, object>
         {
