@@ -36,7 +36,6 @@ public class LevelButton : MonoBehaviour
         this.levelNumber = levelNumber;
         this.unlocked = unlocked;
         this.completed = completed;
-        this.numberLetters = numberLetters;
         this.nameText.text = LocalizationManager.instance.GetLocalizedValue("level_text") + " " + levelNumber.ToString();
         if (completed)
         {
